@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
-using SkinnedModel;
 
 namespace MayonakaMayoiga
 {
@@ -160,7 +159,7 @@ namespace MayonakaMayoiga
             screenWidth = width;
             screenHeight = height;
 
-            target = new RenderTarget2D(game.GraphicsDevice, width, height, 1, game.GraphicsDevice.PresentationParameters.BackBufferFormat);
+            target = new RenderTarget2D(game.GraphicsDevice, width, height, false, game.GraphicsDevice.PresentationParameters.BackBufferFormat, DepthFormat.Depth24);
 
             footStep_walk = room.getSECue("footstep_in");
             footStep_run = room.getSECue("footstep_in_fast");
@@ -192,7 +191,7 @@ namespace MayonakaMayoiga
 			view = Matrix.CreateLookAt(cameraPos / ratio, cameraTarget / ratio, new Vector3(0.0f, 1, 0.0f));
 			projection = Matrix.CreatePerspectiveFieldOfView( (float)(Math.Atan((float)(filmSize / (2 * f))) * 2), (float)GameProgress.width / (float)GameProgress.height, 1.0f, 100.0f);
 
-			target = new RenderTarget2D(game.GraphicsDevice, GameProgress.width, GameProgress.height, 1, game.GraphicsDevice.PresentationParameters.BackBufferFormat);
+			target = new RenderTarget2D(game.GraphicsDevice, GameProgress.width, GameProgress.height, false, game.GraphicsDevice.PresentationParameters.BackBufferFormat, DepthFormat.Depth24);
 
             footStep_walk = room.getSECue("footstep_walk_in");
             footStep_run = room.getSECue("footstep_run_in");
@@ -224,16 +223,11 @@ namespace MayonakaMayoiga
 		protected virtual void _Initialize() { }
 
 		/// <summary>
-		/// Gives the device a depth buffer the size of the render target, then holds off drawing
-		/// until Update sees more than 10 ms pass after this time.
+		/// Holds off drawing until Update sees more than 10 ms pass after this time; the render
+		/// target carries its own depth buffer of its own size.
 		/// </summary>
 		public void begin(double msecProgressTime)
 		{
-
-			DepthStencilBuffer t_depthBuffer = new DepthStencilBuffer(game.GraphicsDevice,
-				target.Width, target.Height, game.GraphicsDevice.DepthStencilBuffer.Format);
-			game.GraphicsDevice.DepthStencilBuffer = t_depthBuffer;
-
 			this.msecBeginTime = msecProgressTime;
 			this.isBeginDraw = false;
 		}
@@ -943,37 +937,29 @@ namespace MayonakaMayoiga
 
 			if (this.isBeginDraw)
 			{
-				room.Game.GraphicsDevice.RenderState.DepthBufferEnable = true;
-				room.Game.GraphicsDevice.RenderState.AlphaBlendEnable = false;
-				room.Game.GraphicsDevice.RenderState.AlphaTestEnable = false;
-				room.Game.GraphicsDevice.SamplerStates[0].AddressU = Microsoft.Xna.Framework.Graphics.TextureAddressMode.Wrap;
-				room.Game.GraphicsDevice.SamplerStates[0].AddressV = Microsoft.Xna.Framework.Graphics.TextureAddressMode.Wrap;
+				room.Game.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
+				room.Game.GraphicsDevice.BlendState = BlendState.Opaque;
+				room.Game.GraphicsDevice.SamplerStates[0] = SamplerState.LinearWrap;
 
 				setStencilBuffer();
 
-				game.GraphicsDevice.SetRenderTarget(0, target);
-				game.GraphicsDevice.Clear(new Microsoft.Xna.Framework.Graphics.Color(0, 0, 0, 0));
+				game.GraphicsDevice.SetRenderTarget(target);
+				game.GraphicsDevice.Clear(Color.Transparent);
 
 				_drawFigure(spriteBatch, posDiff);
 
-				game.GraphicsDevice.SetRenderTarget(0, null);
+				game.GraphicsDevice.SetRenderTarget(null);
 
-				Texture2D tTexture = target.GetTexture();
+				Texture2D tTexture = target;
 				spriteBatch.Draw(tTexture, posDiff, Color.White);
 			}
 		} //Draw
 
 		/// <summary>
-		/// The depth buffer is replaced only when its size differs from the target's, since the
-		/// device would not accept a depth buffer of another size.
+		/// The render target is made with a depth buffer of its own size (Depth24), so the device
+		/// needs no separate depth buffer to match it.
 		/// </summary>
 		protected void setStencilBuffer() {
-			if (game.GraphicsDevice.DepthStencilBuffer.Width != target.Width
-				|| game.GraphicsDevice.DepthStencilBuffer.Height != target.Height) {
-				DepthStencilBuffer t_depthBuffer = new DepthStencilBuffer(game.GraphicsDevice,
-					target.Width, target.Height, game.GraphicsDevice.DepthStencilBuffer.Format);
-				game.GraphicsDevice.DepthStencilBuffer = t_depthBuffer;
-			}
 		}
 
 		/// <summary>

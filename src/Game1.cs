@@ -30,6 +30,9 @@ namespace MayonakaMayoiga
         public Game1()
         {
             graphics = new GraphicsDeviceManager(this);
+            // InputState and every screen's layout assume an 800x600 back buffer.
+            graphics.PreferredBackBufferWidth = 800;
+            graphics.PreferredBackBufferHeight = 600;
             Content.RootDirectory = "Content";
 
             // This runs after graphics is created, because setNewGameState reads
@@ -121,9 +124,9 @@ namespace MayonakaMayoiga
                 // and Draw calls.
                 Components.Clear();
                 currentProgress.Dispose();
-                // TotalRealTime is the real time since the game started, not the time since the
-                // last switch.
-                currentGameState.addTotalTime(gameTime.TotalRealTime);
+                // TotalGameTime is the time since the game started, not the time since the last
+                // switch.
+                currentGameState.addTotalTime(gameTime.TotalGameTime);
                 if (nextStage.Equals("Op Credit Ended"))
                 {
                     currentProgress = new Start(this);

@@ -280,7 +280,8 @@ namespace MayonakaMayoiga
 
         public override void Draw(GameTime gameTime)
         {
-            spriteBatch.Begin();
+            // Non-premultiplied blending, as XNA 3.1's Begin() used, so the alpha fades match.
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             _Draw();
             // Both overlays are drawn after _Draw in the same batch so they cover the scene.
             drawFadein();

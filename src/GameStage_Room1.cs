@@ -9,7 +9,7 @@ using Microsoft.Xna.Framework.Media;
 
 namespace MayonakaMayoiga
 {
-    public class GameStage_Room1 : GameStage_Room
+    public partial class GameStage_Room1 : GameStage_Room
     {
         protected static String mizusashiWaterName = "お水の容れ物";
         protected static String mizusashiNowaterName = "空の容れ物";
@@ -164,12 +164,6 @@ namespace MayonakaMayoiga
         protected Vector3 checkEventInWalk_P2_tokonomaHuta_Pos = new Vector3(158, 13, 245);
         protected Vector3 checkEventInWalk_P2_tokonomaHuta_UseMizusashi_Pos = new Vector3(180, 13, 249);
 
-        //分岐用
-        private enum phase_room1
-        {
-            P1_checkClosed,
-            P2
-        };
         /// <summary>
         /// Every visit to the room starts in the first phase.
         /// </summary>
