@@ -60,7 +60,7 @@ namespace MayonakaMayoiga
                 }
                 // 左足と右足を交互に、画面左下から右上へ
                 Vector2 pos = new Vector2(40 + 72 * i, 540 - 18 * i + (i % 2 == 0 ? -14 : 14));
-                spriteBatch.Draw(texture, pos, new Color(255, 255, 255, (byte)(255 * MathHelper.Min((float)t, 1))));
+                spriteBatch.Draw(texture, pos, new Color(255, 255, 255, (int)(255 * MathHelper.Min((float)t, 1))));
             }
         }
     }

@@ -942,7 +942,7 @@ namespace MayonakaMayoiga
                                 {
                                     alpha = 255;
                                 }
-                                titleCharColors[i] = new Color(255, 255, 255, alpha);
+                                titleCharColors[i] = new Color((byte)255, (byte)255, (byte)255, alpha);
                             }
                         }
                         // 文字退場
@@ -952,7 +952,7 @@ namespace MayonakaMayoiga
                             {
                                 double eachFadeoutPos = (msecProgressTime - msecTitleBeginTime.Value - msecTitleCharBeginTime - msecTitleCharDur) / msecTitleCharFadeoutDur;
                                 byte alpha = (byte)(255 * (1 - eachFadeoutPos));
-                                titleCharColors[i] = new Color(255, 255, 255, alpha);
+                                titleCharColors[i] = new Color((byte)255, (byte)255, (byte)255, alpha);
                             }
                         }
                     }
@@ -1056,7 +1056,7 @@ namespace MayonakaMayoiga
                 }
                 
                 // 割合からフェードアウトの透明度算出
-                Color fadeModeColor = new Color(255, 255, 255, (byte)(255*Ratio));
+                Color fadeModeColor = new Color((byte)255, (byte)255, (byte)255, (byte)(255*Ratio));
 
                 // 全体をフェードアウトする画像で埋める
                 spriteBatch.Draw(fadeTexture, new Vector2(0, 0), fadeModeColor);
@@ -1073,7 +1073,7 @@ namespace MayonakaMayoiga
                 }
               
                 // 割合からフェードインの透明度算出
-                Color fadeModeColor = new Color(255, 255, 255, (byte)(255 * (1 - Ratio)));
+                Color fadeModeColor = new Color((byte)255, (byte)255, (byte)255, (byte)(255 * (1 - Ratio)));
 
                 // 全体をフェードインする画像で埋める
                 spriteBatch.Draw(fadeTexture, new Vector2(0, 0), fadeModeColor);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
@@ -454,5 +455,465 @@ namespace MayonakaMayoiga
             // The menu is given this room as its owner.
             currentMenu = new RoomMenu(this);
         }
+
+        #region イベント
+
+        // 主人公の向き（Figure3D.moveのrotationと同じ向き）
+        private static float faceFront = (float)Math.PI;            // 襖の方（-z）
+        private static float faceBack = 0;                          // 床の間の方（+z）
+        private static float faceLeft = (float)(Math.PI * 3 / 2);   // 左の壁（-x）
+        private static float faceRight = (float)(Math.PI / 2);      // 右の壁（+x）
+
+        /// <summary>
+        /// A balloon event that places the figure at its spot when it begins, so a chain of them
+        /// walks the figure from spot to spot.
+        /// </summary>
+        private class EventRoom1 : EventSerialBalloonWalk
+        {
+            private GameStage_Room1 room1;
+            private Vector3 position;
+            private float rotation;
+
+            public EventRoom1(GameStage_Room1 _room, Vector3 _position, float _rotation, List<Balloon> _balloons)
+                : base(_room, _balloons)
+            {
+                room1 = _room;
+                position = _position;
+                rotation = _rotation;
+            }
+
+            public override void begin(double msecProgressTime)
+            {
+                room1.currentFigure3D.setPosition(position, rotation);
+                base.begin(msecProgressTime);
+            }
+        }
+
+        // その地点の頭上（.2の吹き出しと同じ位置の取り方）
+        private Vector2 balloonPos(Vector3 pos)
+        {
+            return currentFigure3D.getScreenPositionTop(pos) + getPosDiff(currentFigure3D.getScreenPosition(pos)) + new Vector2(0, -10);
+        }
+
+        // 心の声を順に
+        private List<Balloon> thinks(Vector3 pos, params string[] texts)
+        {
+            return texts.Select(text => (Balloon)new BalloonCloud(balloonPos(pos), text.Split('\n').Max(line => line.Length), text.Split('\n').Length, text, Game)).ToList();
+        }
+
+        // 入手などの説明
+        private List<Balloon> exp(Vector3 pos, string text)
+        {
+            return new List<Balloon> { new BalloonExp(balloonPos(pos), text.Length, 1, text, Game) };
+        }
+
+        private void addEvent(Vector3 pos, float rot, List<Balloon> balloons)
+        {
+            currentEvents.Add(new EventRoom1(this, pos, rot, balloons));
+        }
+
+        private void addEvent(List<Balloon> balloons)
+        {
+            currentEvents.Add(new EventSerialBalloonWalk(this, balloons));
+        }
+
+        /// <summary>
+        /// One remark where the figure stands: the first one once, then the other.
+        /// </summary>
+        private void remark(ref bool isChecked, string first, string again)
+        {
+            addEvent(thinks(currentFigure3D.Position3D.toVector3(), isChecked ? again : first));
+            isChecked = true;
+        }
+
+        private void remarkAt(Vector3 pos, float rot, ref bool isChecked, string first, string again)
+        {
+            addEvent(pos, rot, thinks(pos, isChecked ? again : first));
+            isChecked = true;
+        }
+
+        private void applyWalkRects()
+        {
+            List<Rectangle> rects = new List<Rectangle>();
+            List<int> heights = new List<int>();
+            getWalkRects(rects, heights);
+            setWalkRects(rects, heights);
+        }
+
+        // 襖の棒：残りの本数と、外れた棒を取ったかどうか
+        private void showSticks()
+        {
+            for (int n = 0; n <= 3; n++)
+            {
+                setVisible("background_stick" + n + "_take", eventP2_stickGet && eventP2_stickNum == n);
+                setVisible("background_stick" + n, !eventP2_stickGet && eventP2_stickNum == n);
+            }
+        }
+
+        // ちゃぶ台：水差しの有無と、ご飯・スイッチの状態
+        private void showChabudai()
+        {
+            string name = "chabudai" + (eventP2_mizusashiGet ? "_nomizusashi" : "_mizusashi")
+                + (!eventP2_foodEat ? "_food" : eventP2_switchPush ? "_switch_put" : "_nofood");
+            if (name.Equals("chabudai_mizusashi_food"))
+            {
+                name = "chabudai";
+            }
+            foreach (string chabudai in new string[] { "chabudai", "chabudai_mizusashi_nofood", "chabudai_mizusashi_switch_put",
+                "chabudai_nomizusashi_food", "chabudai_nomizusashi_nofood", "chabudai_nomizusashi_switch_put" })
+            {
+                setVisible(chabudai, chabudai.Equals(name));
+            }
+        }
+
+        // 水差しの中身
+        private void setMizusashiWater(bool water)
+        {
+            string from = water ? mizusashiNowaterName : mizusashiWaterName;
+            string to = water ? mizusashiWaterName : mizusashiNowaterName;
+            haveWater = water;
+            changeItemName(from, to);
+            changeItemTexture(to, water ? "room1/item/mizusashi_water" : "room1/item/mizusashi");
+            changeItemExp(to, water ? "水がたっぷり入っている。" : "空っぽの水差し。何か汲めそう。");
+        }
+
+        protected override bool _setInitEvent()
+        {
+            addEvent(initEventPos, faceBack, thinks(initEventPos, "……ここは、どこ？", "いつの間にか知らない部屋にいる。", "とにかく、部屋を調べてみよう。"));
+            return true;
+        }
+
+        protected override bool _checkEventInWalk()
+        {
+            bool isP1 = currentPhase == phase_room1.P1_checkClosed;
+            if (isP1 && (isInHusumaPos() || isInStickPos()))
+            {
+                // 襖を調べる：開かない。棒がつっかえている
+                addEvent(P1_checkHusumaClosed_initPos, faceFront, thinks(P1_checkHusumaClosed_initPos, "ここから出られるかな…", "……開かない。"));
+                addEvent(P1_checkHusumaClosed_husumaCheckPos, faceFront, thinks(P1_checkHusumaClosed_husumaCheckPos, "棒がつっかえている。", "何とかして外せないかな。"));
+                eventP1_husumaCheck = true;
+                currentPhase = phase_room1.P2_openHusuma;
+            }
+            else if (isInHusumaPos())
+            {
+                if (eventP2_husumaOpen)
+                    addEvent(thinks(currentFigure3D.Position3D.toVector3(), "襖が開いている。外へ出られそう。"));
+                else
+                    remarkAt(checkEventInWalk_P2_husumaCheck_Pos, faceFront, ref eventP2_husumaCheck, "棒がつっかえていて開かない。", "棒はあと" + eventP2_stickNum + "本。");
+            }
+            else if (isInStickPos())
+            {
+                if (eventP2_stickGet)
+                    remarkAt(checkEventInWalk_P2_stickCheck_Pos, faceFront, ref eventP2_stickCheck_postGet, "残りの棒も、灯りをともせば外れそう。", "棒はあと" + eventP2_stickNum + "本。");
+                else if (eventP2_stickNum == 4)
+                    remarkAt(checkEventInWalk_P2_stickCheck_Pos, faceFront, ref eventP2_stickCheck_preGet, "棒がしっかりはまっている。", "びくともしない。");
+                else
+                {
+                    // 灯りで外れた棒を拾う
+                    eventP2_stickGet = true;
+                    haveStick = true;
+                    addItem(stickName, "room1/item/stick", "襖から外れた長い棒。");
+                    showSticks();
+                    addEvent(checkEventInWalk_P2_stickGet_Pos, faceFront, thinks(checkEventInWalk_P2_stickGet_Pos, "外れた棒が落ちている。"));
+                    addEvent(exp(checkEventInWalk_P2_stickGet_Pos, stickName + "を入手した"));
+                }
+            }
+            else if (isInSakuraWallPos())
+                checkWall(sakuraName, checkEventInWalk_P2_sakuraWallCheck_Pos, ref eventP1_sakuraWallCheck, ref eventP2_sakuraWallCheck_preUse, eventP2_sakuraWallUse, ref eventP2_sakuraWallCheck_postUse);
+            else if (isInHimawariWallPos())
+                checkWall(himawariName, checkEventInWalk_P2_himawariWallCheck_Pos, ref eventP1_himawariWallCheck, ref eventP2_himawariWallCheck_preUse, eventP2_himawariWallUse, ref eventP2_himawariWallCheck_postUse);
+            else if (isInMomijiWallPos())
+                checkWall(momiziName, checkEventInWalk_P2_momijiWallCheck_Pos, ref eventP1_momijiWallCheck, ref eventP2_momiziWallCheck_preUse, eventP2_momiziWallUse, ref eventP2_momiziWallCheck_postUse);
+            else if (isInMatsuWallPos())
+                checkWall(matsuName, checkEventInWalk_P2_matsuWallCheck_Pos, ref eventP1_matsuWallCheck, ref eventP2_matsuWallCheck_preUse, eventP2_matsuWallUse, ref eventP2_matsuWallCheck_postUse);
+            else if (isInRightWallPos())
+                remarkAt(checkEventInWalk_P2_rightWallCheck_Pos, faceRight, ref eventP2_rightWallCheck, "右の壁。何もない。", "ただの壁だ。");
+            else if (!eventP2_mizusashiGet && isInMizusashiPos())
+            {
+                if (isP1)
+                    remark(ref eventP1_mizusashiCheck, "水差しがある。空っぽだ。", "空っぽの水差し。");
+                else
+                {
+                    eventP2_mizusashiGet = true;
+                    haveMizusashi = true;
+                    addItem(mizusashiNowaterName, "room1/item/mizusashi", "空っぽの水差し。何か汲めそう。");
+                    showChabudai();
+                    addEvent(exp(currentFigure3D.Position3D.toVector3(), mizusashiNowaterName + "を入手した"));
+                }
+            }
+            else if (!eventP2_foodEat && isInFoodPos())
+            {
+                if (isP1)
+                    remark(ref eventP1_foodCheck, "おいしそうなご飯がある。", "…勝手に食べていいのかな。");
+                else if (!eventP2_foodCheck)
+                    remark(ref eventP2_foodCheck, "まだ温かいご飯。", "");
+                else
+                {
+                    // ご飯を食べると、お皿の下から松が出てくる
+                    eventP2_foodEat = true;
+                    haveMatsu = true;
+                    addItem(matsuName, "room1/item/matsu", "松の絵の札。");
+                    setVisible("background_floor_matsu", true);
+                    showChabudai();
+                    addEvent(checkEventInWalk_P2_foodEat_pos, faceLeft, thinks(checkEventInWalk_P2_foodEat_pos, "…いただきます。", "お皿の下に何かある。"));
+                    addEvent(exp(checkEventInWalk_P2_foodEat_pos, matsuName + "を入手した"));
+                }
+            }
+            else if (eventP2_foodEat && !eventP2_switchPush && isInSwitchPos())
+            {
+                // スイッチで床の間の戸が開く
+                eventP2_switchPush = true;
+                eventP2_tokonomaHutaOpen = true;
+                setVisible("tokonoma_open", true);
+                showChabudai();
+                applyWalkRects();
+                addEvent(checkEventInWalk_P2_switchPush_pos, faceBack, thinks(checkEventInWalk_P2_switchPush_pos, "ご飯の下にスイッチが…", "えいっ。"));
+                addEvent(exp(checkEventInWalk_P2_switchPush_pos, "床の間の方で音がした"));
+            }
+            else if (eventP2_foodEat && isInFoodEatedPos())
+                addEvent(thinks(currentFigure3D.Position3D.toVector3(), "ごちそうさまでした。"));
+            else if (isInTeaPos())
+                checkTea(isP1);
+            else if (isInHakoTsuboPos())
+                checkHakoTsubo(isP1);
+            else if (eventP2_tsuboMove && isInTsuboMovePos())
+                remark(ref eventP2_tsuboCheck_postMove, "どかした壺。まだ水が残っている。", "壺の水は汲めそう。");
+            else if (isInTokonomaHutaPos())
+                checkTokonomaHuta();
+            else if (isInOutsidePos())
+            {
+                if (isP1)
+                    remark(ref eventP1_outsideCheck, "窓の外に桜の木が見える。", "外には出られない。");
+                else if (!eventP2_outsideGet)
+                    remark(ref eventP2_outsideCheck_preGet, "桜の枝…手が届かない。", "何か長いものがあれば…");
+                else
+                    remark(ref eventP2_outsideCheck_postGet, "外は真っ暗だ。", "外には出られない。");
+            }
+            else
+            {
+                return false;
+            }
+            return true;
+        }
+
+        // 四季の灯りの壁
+        private void checkWall(string season, Vector3 checkPos, ref bool p1Check, ref bool preUse, bool use, ref bool postUse)
+        {
+            if (currentPhase == phase_room1.P1_checkClosed)
+                remark(ref p1Check, season + "の絵の壁が、ぼんやり光っている。", season + "の壁…きれい。");
+            else if (!eventP2_wallCheck)
+            {
+                eventP2_wallCheck = true;
+                addEvent(checkPos, faceLeft, thinks(checkPos, "四つの壁に、四季の絵…", "どの壁にも、くぼみがある。"));
+            }
+            else if (!use)
+                remarkAt(checkPos, faceLeft, ref preUse, season + "の形のくぼみがある。", "何かはめられそう。");
+            else
+                remarkAt(checkPos, faceLeft, ref postUse, season + "の壁が明るく光っている。", season + "の灯り。");
+        }
+
+        // お茶：何度か調べると、湯のみの下から鍵
+        private void checkTea(bool isP1)
+        {
+            Vector3 pos = checkEventInWalk_P2_teaCheck_preGet2_Pos;
+            if (isP1)
+                remark(ref eventP1_teaCheck, "棚にお茶が置いてある。", "湯気が立っている…");
+            else if (eventP2_teaCheckNum < 2)
+            {
+                eventP2_teaCheckNum++;
+                addEvent(pos, faceLeft, thinks(pos, eventP2_teaCheckNum == 1 ? "まだ温かいお茶。誰がいれたんだろう。" : "湯のみの底に何か見える…"));
+            }
+            else if (!eventP2_getKey)
+            {
+                eventP2_teaCheckNum++;
+                eventP2_getKey = true;
+                haveKey = true;
+                addItem(keyName, "room1/item/key", "古い小さな鍵。");
+                setVisible("tokonoma_tana_notea", true);
+                addEvent(checkEventInWalk_P2_teaCheck_keyGet_Pos1, faceLeft, thinks(checkEventInWalk_P2_teaCheck_keyGet_Pos1, "お茶を飲み干すと…"));
+                addEvent(checkEventInWalk_P2_teaCheck_keyGet_Pos2, faceBack, thinks(checkEventInWalk_P2_teaCheck_keyGet_Pos2, "湯のみの底に、鍵がくっついていた。"));
+                addEvent(checkEventInWalk_P2_teaCheck_keyGet_Pos3, faceBack, exp(checkEventInWalk_P2_teaCheck_keyGet_Pos3, keyName + "を入手した"));
+            }
+            else
+                addEvent(pos, faceLeft, thinks(pos, "もうお茶はない。"));
+        }
+
+        // 箱の上の壺：水を汲むと軽くなって動かせる。その下の箱は鍵で開く
+        private void checkHakoTsubo(bool isP1)
+        {
+            if (isP1)
+                remark(ref eventP1_tsuboCheck, "大きな壺。水がいっぱい入っている。", "重そうな壺。");
+            else if (!eventP2_tsuboMove && !eventP2_tsuboUseMizusashi)
+                remarkAt(checkEventInWalk_P2_hako_Pos, faceBack, ref eventP2_tsuboCheck_preUse, "水がいっぱいで重い…", "重くて動かせない。");
+            else if (!eventP2_tsuboMove)
+            {
+                eventP2_tsuboMove = true;
+                setVisible("tsubo_water_lave", false);
+                setVisible("hako_notsubo", true);
+                setVisible("tsubo_move", true);
+                setVisible("tokonoma", false);
+                setVisible("tokonoma_tsubo_move", true);
+                applyWalkRects();
+                addEvent(checkEventInItem_P2_tsubo_useMizusashi_Pos, faceBack, thinks(checkEventInItem_P2_tsubo_useMizusashi_Pos, "水を汲んだら軽くなった。", "よいしょ…壺をどかした。"));
+            }
+            else if (!eventP2_hakoUseKey)
+                remarkAt(checkEventInWalk_P2_hako_Pos, faceBack, ref eventP2_hakoCheck_preUse, "壺の下に箱があった。", "鍵がかかっている。");
+            else if (!eventP2_hakoGetHimawari)
+            {
+                eventP2_hakoGetHimawari = true;
+                haveHimawari = true;
+                addItem(himawariName, "room1/item/himawari", "ひまわりの絵の札。");
+                setVisible("hako_open", false);
+                setVisible("hako_nohimawari", true);
+                addEvent(checkEventInWalk_P2_hako_himawariGet_Pos, faceFront, exp(checkEventInWalk_P2_hako_himawariGet_Pos, himawariName + "を入手した"));
+            }
+            else
+                remarkAt(checkEventInWalk_P2_hako_Pos, faceBack, ref eventP2_hakoCheck_postGet, "箱はもう空っぽ。", "何も入っていない。");
+        }
+
+        // 床の間の戸：スイッチで開き、水を二度注ぐと紅葉が浮かぶ
+        private void checkTokonomaHuta()
+        {
+            Vector3 pos = checkEventInWalk_P2_tokonomaHuta_Pos;
+            if (!eventP2_tokonomaHutaOpen)
+                remark(ref eventP1_tokonomaHutaCheck, "床の間の床に四角い切れ目がある。", "開きそうにない。");
+            else if (!eventP2_tokonomaHuta_useMizusashi2)
+                remarkAt(pos, faceBack, ref eventP2_tokonomaHutaCheck_preGet, "深い穴…底に何かある。", "手が届かない。水でも入れれば…");
+            else if (!eventP2_tokonomaHutaGetMomizi)
+            {
+                eventP2_tokonomaHutaGetMomizi = true;
+                haveMomiji = true;
+                addItem(momiziName, "room1/item/momiji", "紅葉の絵の札。");
+                setVisible("tokonoma_momiji", false);
+                setVisible("tokonoma_nomomiji", true);
+                addEvent(pos, faceBack, exp(pos, momiziName + "を入手した"));
+            }
+            else
+                remarkAt(pos, faceBack, ref eventP2_tokonomaHutaCheck_postGet, "もう何もない。", "水が張ってある。");
+        }
+
+        /// <summary>
+        /// The door gives way by itself once the last bar has fallen.
+        /// </summary>
+        protected override bool _checkEventInTime()
+        {
+            if (currentPhase == phase_room1.P2_openHusuma && eventP2_stickNum == 0 && !eventP2_husumaOpen)
+            {
+                eventP2_husumaOpen = true;
+                currentPhase = phase_room1.P3_openedHusuma;
+                setVisible("background_husuma_open", true);
+                setVisible("background_husuma_break", false);
+                setVisible("husuma_break_husuma", false);
+                setVisible("husuma_break_rankan", false);
+                applyWalkRects();
+                addEvent(checkEventInWalk_P2_openHusuma_Pos, faceFront, exp(checkEventInWalk_P2_openHusuma_Pos, "最後の棒が外れ、襖が開いた！"));
+                addEvent(thinks(checkEventInWalk_P2_openHusuma_Pos, "やっと外に出られる…"));
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The item chosen in the menu, used on what the figure faces.
+        /// </summary>
+        protected override bool _checkEventInItem()
+        {
+            string item = currentMenu.SelectedItem;
+            if (item.Equals(sakuraName) && haveSakura && isInSakuraWallPos())
+                useOnWall(sakuraName, checkEventInItem_P2_sakuraWallUse_Pos, ref eventP2_sakuraWallUse, ref haveSakura, "background_sakura");
+            else if (item.Equals(himawariName) && haveHimawari && isInHimawariWallPos())
+                useOnWall(himawariName, checkEventInItem_P2_himawariWallUse_Pos, ref eventP2_himawariWallUse, ref haveHimawari, "background_himawari");
+            else if (item.Equals(momiziName) && haveMomiji && isInMomijiWallPos())
+                useOnWall(momiziName, checkEventInItem_P2_momijiWallUse_Pos, ref eventP2_momiziWallUse, ref haveMomiji, "background_momiji");
+            else if (item.Equals(matsuName) && haveMatsu && isInMatsuWallPos())
+                useOnWall(matsuName, checkEventInItem_P2_matsuWallUse_Pos, ref eventP2_matsuWallUse, ref haveMatsu, "background_matsu");
+            else if (item.Equals(stickName) && haveStick && !eventP2_husumaOpen && (isInHusumaPos() || isInStickPos()))
+            {
+                // 棒が残っているうちにこじ開けると、襖が破れるだけ
+                setVisible("background_husuma_break", true);
+                setVisible("husuma_break_husuma", true);
+                setVisible("husuma_break_rankan", true);
+                addEvent(checkEventInWalk_P2_openHusuma_break_Pos, faceFront, thinks(checkEventInWalk_P2_openHusuma_break_Pos, "この棒でこじ開けて…えいっ！"));
+                addEvent(exp(checkEventInWalk_P2_openHusuma_break_Pos, "バキッ…襖が破れてしまった"));
+                addEvent(thinks(checkEventInWalk_P2_openHusuma_break_Pos, "棒がつっかえていて、まだ開かない…"));
+            }
+            else if (item.Equals(stickName) && haveStick && !eventP2_outsideGet && isInOutsidePos())
+            {
+                eventP2_outsideGet = true;
+                haveSakura = true;
+                addItem(sakuraName, "room1/item/sakura", "桜の絵の札。");
+                setVisible("tokonoma_nosakura", true);
+                addEvent(getBalloonInOutsideGetP2_1());
+                addEvent(getBalloonInOutsideGetP2_2());
+                addEvent(getBalloonInOutsideGetP2_3());
+            }
+            else if (item.Equals(mizusashiNowaterName) && haveMizusashi && !haveWater
+                && (!eventP2_tsuboMove && isInHakoTsuboPos() || eventP2_tsuboMove && isInTsuboMovePos()))
+            {
+                // 壺の水を汲む。壺は軽くなる
+                setMizusashiWater(true);
+                if (!eventP2_tsuboUseMizusashi)
+                {
+                    eventP2_tsuboUseMizusashi = true;
+                    setVisible("tsubo_hako", false);
+                    setVisible("tsubo_water_lave", true);
+                }
+                addEvent(checkEventInItem_P2_tsubo_useMizusashi_Pos, faceBack, exp(checkEventInItem_P2_tsubo_useMizusashi_Pos, "壺の水を汲んだ"));
+            }
+            else if (item.Equals(keyName) && haveKey && eventP2_tsuboMove && !eventP2_hakoUseKey && isInHakoTsuboPos())
+            {
+                eventP2_hakoUseKey = true;
+                haveKey = false;
+                removeItem(keyName);
+                setVisible("hako_notsubo", false);
+                setVisible("hako_open", true);
+                setVisible("tokonoma_tsubo_move", false);
+                setVisible("tokonoma_hako_open", true);
+                applyWalkRects();
+                addEvent(checkEventInItem_P2_hako_useKey_Pos, faceBack, getBalloonInHako_useKeyP2_1());
+                addEvent(getBalloonInHako_useKeyP2_2());
+            }
+            else if (item.Equals(mizusashiWaterName) && haveWater && eventP2_tokonomaHutaOpen && !eventP2_tokonomaHuta_useMizusashi2 && isInTokonomaHutaPos())
+            {
+                Vector3 pos = checkEventInWalk_P2_tokonomaHuta_UseMizusashi_Pos;
+                setMizusashiWater(false);
+                if (!eventP2_tokonomaHuta_useMizusashi1)
+                {
+                    eventP2_tokonomaHuta_useMizusashi1 = true;
+                    setVisible("tokonoma_open", false);
+                    setVisible("tokonoma_water1", true);
+                    addEvent(pos, faceLeft, getBalloonInTokonomaHuta_useMizusashi1P2_1());
+                    addEvent(thinks(pos, "まだ足りないみたい…"));
+                }
+                else
+                {
+                    eventP2_tokonomaHuta_useMizusashi2 = true;
+                    setVisible("tokonoma_water1", false);
+                    setVisible("tokonoma_momiji", true);
+                    addEvent(pos, faceLeft, getBalloonInTokonomaHuta_useMizusashi2P2_1());
+                    addEvent(getBalloonInTokonomaHuta_useMizusashi2P2_2());
+                }
+            }
+            else
+            {
+                return false;
+            }
+            return true;
+        }
+
+        // 季節の札を壁のくぼみにはめると灯りがともり、襖の棒が一本外れる
+        private void useOnWall(string item, Vector3 pos, ref bool use, ref bool have, string backgroundName)
+        {
+            use = true;
+            have = false;
+            removeItem(item);
+            eventP2_stickNum--;
+            setVisible(backgroundName, true);
+            showSticks();
+            addEvent(pos, faceLeft, thinks(pos, item + "をくぼみにはめてみた。"));
+            addEvent(exp(pos, "ガタン…襖の棒が一本外れた"));
+        }
+
+        #endregion
     }
 }

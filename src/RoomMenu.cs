@@ -178,14 +178,14 @@ namespace MayonakaMayoiga
             {
                 alpha = Math.Max(0, 1 - (msecProgressTime - msecEndBeginTime) / msecFadeDur);
             }
-            Color color = new Color(255, 255, 255, (byte)(255 * alpha));
+            Color color = new Color(255, 255, 255, (int)(255 * alpha));
             spriteBatch.Draw(backgroundTexture, panelRect, color);
             for (int i = 0; i < entryNumber; i++)
             {
                 spriteBatch.Draw(i == 0 ? saveTexture : items[i - 1].Texture, entryRect(i), color);
             }
             spriteBatch.Draw(cursorTexture, entryRect(cursorPos), color);
-            Color textColor = new Color(0, 0, 0, (byte)(255 * alpha));
+            Color textColor = new Color(0, 0, 0, (int)(255 * alpha));
             spriteBatch.DrawString(font, entryName(cursorPos), namePos, textColor);
             if (cursorPos > 0)
             {

@@ -345,7 +345,7 @@ namespace MayonakaMayoiga
                 {
                     fadeinParOne = 1;
                 }
-                Color fadeinColor = new Color(255, 255, 255, (byte)(255 * fadeinParOne));
+                Color fadeinColor = new Color((byte)255, (byte)255, (byte)255, (byte)(255 * fadeinParOne));
 
                 // カーソルライン
                 Vector2 cursorLinePos = cursorStartPos;
