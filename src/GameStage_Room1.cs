@@ -466,7 +466,8 @@ namespace MayonakaMayoiga
 
         /// <summary>
         /// A balloon event that places the figure at its spot when it begins, so a chain of them
-        /// walks the figure from spot to spot.
+        /// walks the figure from spot to spot. It has the figure: when it ends, the room puts the
+        /// figure back to its default and begins drawing it (the opening event included).
         /// </summary>
         private class EventRoom1 : EventSerialBalloonWalk
         {
@@ -480,6 +481,7 @@ namespace MayonakaMayoiga
                 room1 = _room;
                 position = _position;
                 rotation = _rotation;
+                hasFigure = true;
             }
 
             public override void begin(double msecProgressTime)
