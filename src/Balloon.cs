@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -6,7 +8,8 @@ namespace MayonakaMayoiga
 {
     /// <summary>
     /// 吹き出しの基底クラス。文字数から大きさを決め、出現・消滅のフェードはサブクラスが色に反映する。
-    /// dialogPosition is the bottom-left corner of the text; the text is drawn dialogHeight above it.
+    /// dialogPosition is the bottom-left corner of the text; the text is drawn dialogHeight above it,
+    /// its lines broken where the text does and wrapped at the width.
     /// </summary>
     public abstract class Balloon
     {
@@ -40,7 +43,11 @@ namespace MayonakaMayoiga
         {
             font = game.Content.Load<SpriteFont>("room/roomFont");
             dialogPosition = _dialogPosition;
-            dialogStr = _dialogStr;
+            // 幅（文字数）を超える行は折り返す
+            int widthChar = (int)_dialogWidthChar;
+            dialogStr = widthChar <= 0 ? _dialogStr : string.Join("\n", _dialogStr.Split('\n').SelectMany(line =>
+                Enumerable.Range(0, Math.Max(1, (line.Length + widthChar - 1) / widthChar))
+                    .Select(i => line.Substring(i * widthChar, Math.Min(widthChar, line.Length - i * widthChar)))));
             // One full-width character per width unit, one line per height unit.
             dialogWidth = _dialogWidthChar * font.MeasureString("あ").X;
             dialogHeight = _dialogHeightChar * font.LineSpacing;
