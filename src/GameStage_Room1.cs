@@ -648,7 +648,10 @@ namespace MayonakaMayoiga
                 if (isP1)
                     remark(ref eventP1_foodCheck, "おいしそうなご飯がある。", "…勝手に食べていいのかな。");
                 else if (!eventP2_foodCheck)
-                    remark(ref eventP2_foodCheck, "まだ温かいご飯。", "");
+                {
+                    eventP2_foodCheck = true;
+                    addEvent(thinks(currentFigure3D.Position3D.toVector3(), "まだ温かいご飯。"));
+                }
                 else
                 {
                     // ご飯を食べると、お皿の下から松が出てくる
