@@ -37,7 +37,7 @@ namespace DebugSample
                 clock.Restart();
             }
             DebugManager manager = (DebugManager)Game.Services.GetService(typeof(DebugManager));
-            manager.SpriteBatch.Begin();
+            manager.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             manager.SpriteBatch.DrawString(manager.DebugFont, "FPS: " + fps, new Vector2(10, 10), Color.White);
             manager.SpriteBatch.End();
         }
@@ -82,7 +82,7 @@ namespace DebugSample
         {
             DebugManager manager = (DebugManager)Game.Services.GetService(typeof(DebugManager));
             double pixelsPerMsec = 400 / (1000.0 / 60);
-            manager.SpriteBatch.Begin();
+            manager.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             foreach (KeyValuePair<int, Mark> pair in marks)
             {
                 Mark mark = pair.Value;
