@@ -23,13 +23,6 @@ public class EventTests
         };
     }
 
-    private static InputState input(bool enter)
-    {
-        InputState state = new InputState(new GamePadState(), new KeyboardState(), new MouseState(), false);
-        state.doEnter = enter;
-        return state;
-    }
-
     [Fact]
     public void EachBalloonClosesOnItsOwnPressOfEnter()
     {
@@ -38,14 +31,14 @@ public class EventTests
         balloons.begin(0);
         double now = 0;
         // Enter still held from the press that began the event does not count.
-        balloons.Update(now += 16, input(true));
-        balloons.Update(now += 500, input(true));
+        balloons.Update(now += 16, Clock.Input(true));
+        balloons.Update(now += 500, Clock.Input(true));
         for (int press = 0; press < 2; press++)
         {
             Assert.False(balloons.IsEnd);
-            balloons.Update(now += 16, input(false));
-            balloons.Update(now += 16, input(true));
-            balloons.Update(now += 500, input(true));
+            balloons.Update(now += 16, Clock.Input(false));
+            balloons.Update(now += 16, Clock.Input(true));
+            balloons.Update(now += 500, Clock.Input(true));
         }
         Assert.True(balloons.IsEnd);
         Assert.True(balloons.IsBackgroundWalk);
@@ -60,10 +53,10 @@ public class EventTests
         // Each waits 1000 ms, then fades out for 400 ms.
         foreach (double now in new double[] { 990, 1000, 1400, 2400 })
         {
-            balloons.Update(now, input(false));
+            balloons.Update(now, Clock.Input(false));
         }
         Assert.False(balloons.IsEnd);
-        balloons.Update(2800, input(false));
+        balloons.Update(2800, Clock.Input(false));
         Assert.True(balloons.IsEnd);
     }
 }

@@ -88,6 +88,18 @@ public class Clock
         Run(screen, 48);
     }
 
+    /// <summary>
+    /// One frame's input for the parts that take an InputState of their own.
+    /// </summary>
+    public static InputState Input(bool enter = false, bool right = false, bool left = false)
+    {
+        InputState state = new InputState(new GamePadState(), new KeyboardState(), new MouseState(), false);
+        state.doEnter = enter;
+        state.doRight = right;
+        state.doLeft = left;
+        return state;
+    }
+
     public void RunUntilEnded(GameProgress screen, double maxMsec)
     {
         for (double end = Now + maxMsec; !screen.IsEnded && Now < end;)

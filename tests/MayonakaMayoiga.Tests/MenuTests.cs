@@ -13,15 +13,6 @@ public class MenuTests
         game = fixture.Game;
     }
 
-    private static InputState input(bool enter = false, bool right = false, bool left = false)
-    {
-        InputState state = new InputState(new GamePadState(), new KeyboardState(), new MouseState(), false);
-        state.doEnter = enter;
-        state.doRight = right;
-        state.doLeft = left;
-        return state;
-    }
-
     [Fact]
     public void TheCursorMovesAndWrapsAndAChoiceIsHeldUntilUnlocked()
     {
@@ -31,18 +22,18 @@ public class MenuTests
         RoomMenu menu = room.Menu;
 
         menu.begin(0);
-        menu.setInput(input(right: true), 10);
-        menu.setInput(input(enter: true), 300);
+        menu.setInput(Clock.Input(right: true), 10);
+        menu.setInput(Clock.Input(enter: true), 300);
         Assert.Equal("鍵", menu.SelectedItem);
-        menu.setInput(input(right: true), 600);
+        menu.setInput(Clock.Input(right: true), 600);
         Assert.Equal("鍵", menu.SelectedItem);
         menu.unlockSelect();
         Assert.False(menu.IsSelected);
 
         menu.begin(1000);
-        menu.setInput(input(left: true), 1010);
-        menu.setInput(input(), 1300);
-        menu.setInput(input(enter: true), 1310);
+        menu.setInput(Clock.Input(left: true), 1010);
+        menu.setInput(Clock.Input(), 1300);
+        menu.setInput(Clock.Input(enter: true), 1310);
         Assert.Equal("桜", menu.SelectedItem);
 
         menu.end(1400);
