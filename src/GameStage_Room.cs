@@ -797,17 +797,17 @@ namespace MayonakaMayoiga
                 if (CurrentGameState.IsAutoDush && !iState.doA
                     || !CurrentGameState.IsAutoDush && iState.doA)
                 {
-                    // Predicted landing spot from the step count and the run or step width. The Z
-                    // component is also computed from x.
+                    // Predicted landing spot from the step count and the run or step width. Z
+                    // goes against y, as in Figure3D.move.
                     diffNextPos.X = (float)(oldpos.X + x * currentFigure3D.RunWidth);
                     diffNextPos.Y = oldpos.Y;
-                    diffNextPos.Z = (float)(oldpos.Z + x * currentFigure3D.RunWidth);
+                    diffNextPos.Z = (float)(oldpos.Z - y * currentFigure3D.RunWidth);
                 }
                 else
                 {
                     diffNextPos.X = (float)(oldpos.X + x * currentFigure3D.StepWidth);
                     diffNextPos.Y = oldpos.Y;
-                    diffNextPos.Z = (float)(oldpos.Z + x * currentFigure3D.StepWidth);
+                    diffNextPos.Z = (float)(oldpos.Z - y * currentFigure3D.StepWidth);
                 }
                 float minX = 0;
                 float maxX = 0;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using MayonakaMayoiga;
 using Microsoft.Xna.Framework;
 using Xunit;
@@ -39,5 +40,21 @@ public class FigureTests
         }
         Assert.True(figure.CanStop);
         Assert.Equal(13, figure.Position3D.y);
+    }
+
+    [Fact]
+    public void AMouseWalkSlipsPastACornerOnlyWhenTheClickedSpotLiesBeyondIt()
+    {
+        Room1Probe room = Room1Probe.Open(game);
+        // A floor with a small hole at x 100-104, z 108-112, beside the figure's way along x.
+        List<Rectangle> floor = new List<Rectangle> {
+            new Rectangle(0, 0, 300, 108), new Rectangle(0, 108, 100, 4),
+            new Rectangle(104, 108, 196, 4), new Rectangle(0, 112, 300, 188) };
+        room.setWalkRects(floor, new List<int> { 0, 0, 0, 0 });
+        room.Figure.setPosition(new Vector3(92, 0, 99), 0);
+        Assert.False(room.Figure.canMove(1, 0, false));
+
+        Assert.True(room.FindPosMouse(new Vector3(172, 0, 102)));
+        Assert.False(room.FindPosMouse(new Vector3(108, 0, 99.6f)));
     }
 }

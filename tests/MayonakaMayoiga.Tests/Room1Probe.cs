@@ -37,6 +37,17 @@ public class Room1Probe : GameStage_Room1
 
     public bool CheckWalk() { return _checkEventInWalk(); }
 
+    /// <summary>
+    /// The mouse walk's search for a spot past an obstacle, toward a clicked floor point.
+    /// </summary>
+    public bool FindPosMouse(Vector3 target)
+    {
+        mouseL3DPos = target;
+        Vector3 direction = target - currentFigure3D.Position3D.toVector3();
+        direction.Normalize();
+        return findPos_mouse(direction.X, -direction.Z);
+    }
+
     public List<string> Lines()
     {
         List<string> lines = new List<string>();
