@@ -204,6 +204,25 @@ namespace MayonakaMayoiga
             base.Initialize();
         }
 
+        /// <summary>
+        /// Game1 disposes each screen it leaves; the screen's audio engine and banks go with it.
+        /// The streaming BGM bank is left to the collector: it loads no sound, and MonoGame's
+        /// Dispose throws on a streaming bank.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                soundSE.Dispose();
+                soundZingle.Dispose();
+                soundBGM.Dispose();
+                waveSE.Dispose();
+                waveZingle.Dispose();
+                audio.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
         protected void checkCanInput()
         {
             canEnter = !iState.doEnter;

@@ -87,6 +87,9 @@ namespace MayonakaMayoiga
         /// </summary>
         protected override void UnloadContent()
         {
+            //動画プレイヤーを止めて破棄する
+            videoPlayer.Stop();
+            videoPlayer.Dispose();
             //基底クラスの処理を呼ぶ
             base.UnloadContent();
         }

@@ -1,7 +1,8 @@
 // Stand-in for video playback: MonoGame's DesktopGL Video and VideoPlayer throw
 // NotImplementedException. This Video is read from a placeholder asset that holds only the
 // movie's duration and frame size; the player plays nothing, reports Playing until that duration
-// has passed on its own clock, then Stopped, and its frame is blank.
+// has passed on its own clock, or until it is stopped or disposed, then Stopped, and its frame is
+// blank.
 using System;
 using System.Diagnostics;
 using Microsoft.Xna.Framework.Content;
@@ -30,7 +31,7 @@ namespace Microsoft.Xna.Framework.Media
         }
     }
 
-    public sealed class VideoPlayer
+    public sealed class VideoPlayer : IDisposable
     {
         private readonly Stopwatch clock = new Stopwatch();
         private Video video;
@@ -51,6 +52,17 @@ namespace Microsoft.Xna.Framework.Media
         {
             video = _video;
             clock.Restart();
+        }
+
+        public void Stop()
+        {
+            video = null;
+            clock.Reset();
+        }
+
+        public void Dispose()
+        {
+            Stop();
         }
 
         public Texture2D GetTexture()

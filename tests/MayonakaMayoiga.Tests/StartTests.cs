@@ -1,9 +1,12 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
+using System.Reflection;
 using MayonakaMayoiga;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
 using Xunit;
 
 [Collection("game")]
@@ -29,6 +32,20 @@ public class StartTests
             game.Step(new GameTime(TimeSpan.FromMilliseconds(now), TimeSpan.FromMilliseconds(16)));
         }
         Assert.True(game.Components.OfType<Start>().Any());
+    }
+
+    [Fact]
+    public void LeavingTheCreditStopsItsMovieAndReleasesItsSound()
+    {
+        OpCredit credit = new OpCredit(game);
+        credit.Initialize();
+        new Clock().Run(credit, 32);
+        // What Game1 does with a screen it leaves.
+        credit.Dispose();
+        BindingFlags field = BindingFlags.NonPublic | BindingFlags.Instance;
+        object player = typeof(OpCredit).GetField("videoPlayer", field).GetValue(credit);
+        Assert.Equal(MediaState.Stopped, player.GetType().GetProperty("State").GetValue(player));
+        Assert.True(((AudioEngine)typeof(GameProgress).GetField("audio", field).GetValue(credit)).IsDisposed);
     }
 
     [Fact]
