@@ -161,8 +161,8 @@ namespace MayonakaMayoiga
 
             target = new RenderTarget2D(game.GraphicsDevice, width, height, false, game.GraphicsDevice.PresentationParameters.BackBufferFormat, DepthFormat.Depth24);
 
-            footStep_walk = room.getSECue("footstep_in");
-            footStep_run = room.getSECue("footstep_in_fast");
+            footStep_walk = room.getSECue("footstep_walk_in");
+            footStep_run = room.getSECue("footstep_run_in");
         }
 
 		public Figure3D(Game _game, GameStage_Room _room, Vector3 initPosition, float initRotation,

@@ -103,8 +103,7 @@ for name, rgb in ITEMS.items():
 # フォント：名前、大きさ
 FONTS = {'saveAndLoad/saveAndLoadFont': 24, 'room/roomFont': 18, 'Debug/DebugFont': 12}
 
-SE_CUES = ['move', 'sel', 'boo', 'door', 'laugh', 'fstep', 'footstep_in', 'footstep_in_fast',
-           'footstep_walk_in', 'footstep_run_in']
+SE_CUES = ['move', 'sel', 'boo', 'door', 'laugh', 'fstep', 'footstep_walk_in', 'footstep_run_in']
 ZINGLE_CUES = ['title']
 BGM_CUES = ['ninngyouasobi', 'wappenya']
 
