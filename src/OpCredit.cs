@@ -87,8 +87,7 @@ namespace MayonakaMayoiga
         /// </summary>
         protected override void UnloadContent()
         {
-            //動画プレイヤーを止めて破棄する
-            videoPlayer.Stop();
+            //動画プレイヤーを破棄する（再生も止まる）
             videoPlayer.Dispose();
             //基底クラスの処理を呼ぶ
             base.UnloadContent();

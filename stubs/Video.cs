@@ -1,8 +1,7 @@
 // Stand-in for video playback: MonoGame's DesktopGL Video and VideoPlayer throw
 // NotImplementedException. This Video is read from a placeholder asset that holds only the
 // movie's duration and frame size; the player plays nothing, reports Playing until that duration
-// has passed on its own clock, or until it is stopped or disposed, then Stopped, and its frame is
-// blank.
+// has passed on its own clock or it is disposed, then Stopped, and its frame is blank.
 using System;
 using System.Diagnostics;
 using Microsoft.Xna.Framework.Content;
@@ -54,15 +53,10 @@ namespace Microsoft.Xna.Framework.Media
             clock.Restart();
         }
 
-        public void Stop()
+        public void Dispose()
         {
             video = null;
             clock.Reset();
-        }
-
-        public void Dispose()
-        {
-            Stop();
         }
 
         public Texture2D GetTexture()
