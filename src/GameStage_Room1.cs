@@ -491,7 +491,7 @@ namespace MayonakaMayoiga
             }
         }
 
-        // その地点の頭上（.2の吹き出しと同じ位置の取り方）
+        // その地点の頭上（SpotsAndSaveの吹き出しと同じ位置の取り方）
         private Vector2 balloonPos(Vector3 pos)
         {
             return currentFigure3D.getScreenPositionTop(pos) + getPosDiff(currentFigure3D.getScreenPosition(pos)) + new Vector2(0, -10);
