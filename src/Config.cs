@@ -154,11 +154,11 @@ namespace MayonakaMayoiga
                 }
                 else
                 {
-                    bool chengeFWeight = false;
+                    bool isKeyPressed = false;
                     if (iState.doDown)
                     {
                         soundSE.PlayCue("move");
-                        chengeFWeight = true;
+                        isKeyPressed = true;
                         // The cursor wraps from CURSOR_RETURN (5) to CURSOR_AUTODUSH; the literal
                         // 5 must track the last enum member if items are added.
                         if ((int)cursorPos < 5)
@@ -173,7 +173,7 @@ namespace MayonakaMayoiga
                     if (iState.doUp)
                     {
                         soundSE.PlayCue("move");
-                        chengeFWeight = true;
+                        isKeyPressed = true;
                         if ((int)cursorPos > 0)
                         {
                             cursorPos--;
@@ -186,7 +186,7 @@ namespace MayonakaMayoiga
                     }
                     if (iState.doRight)
                     {
-                        chengeFWeight = true;
+                        isKeyPressed = true;
                         switch (cursorPos)
                         {
                             // Left and right both just flip the two on/off settings, so either key
@@ -240,7 +240,7 @@ namespace MayonakaMayoiga
                     }
                     if (iState.doLeft)
                     {
-                        chengeFWeight = true;
+                        isKeyPressed = true;
                         switch (cursorPos)
                         {
                             case cursor.CURSOR_AUTODUSH:
@@ -280,7 +280,7 @@ namespace MayonakaMayoiga
                                 break;
                         }
                     }
-                    if (chengeFWeight)
+                    if (isKeyPressed)
                     {
                         // The weight timer restarts after any arrow press, even one that changed
                         // nothing at a volume limit.
@@ -337,16 +337,16 @@ namespace MayonakaMayoiga
                         }
                     }
                 }
-                List<Rectangle> _2ButtonClickRects_a = new List<Rectangle>();
+                List<Rectangle> autoDashClickRects = new List<Rectangle>();
                 // The on and off hit boxes are offset 40 px left of the round marker's right edge;
                 // the "off" box is 100 px wide versus 80 for "on".
-                _2ButtonClickRects_a.Add(new Rectangle((int)roundPos_a[0].X + roundTexture.Width - 40, (int)roundPos_a[0].Y, 80, roundTexture.Height));
-                _2ButtonClickRects_a.Add(new Rectangle((int)roundPos_a[1].X + roundTexture.Width - 40, (int)roundPos_a[1].Y, 100, roundTexture.Height));
+                autoDashClickRects.Add(new Rectangle((int)roundPos_a[0].X + roundTexture.Width - 40, (int)roundPos_a[0].Y, 80, roundTexture.Height));
+                autoDashClickRects.Add(new Rectangle((int)roundPos_a[1].X + roundTexture.Width - 40, (int)roundPos_a[1].Y, 100, roundTexture.Height));
                 // A click sets the option to the chosen side rather than toggling, so clicking the
                 // already-selected side does nothing.
                 if (iState.doMouseL && canMouseL)
                 {
-                    if (_2ButtonClickRects_a[0].Contains(new Rectangle((int)iState.mousePos.X, (int)iState.mousePos.Y, 1, 1)))
+                    if (autoDashClickRects[0].Contains(new Rectangle((int)iState.mousePos.X, (int)iState.mousePos.Y, 1, 1)))
                     {
                         if (!gameState.IsAutoDush)
                         {
@@ -354,7 +354,7 @@ namespace MayonakaMayoiga
                             gameState.IsAutoDush = true;
                         }
                     }
-                    else if (_2ButtonClickRects_a[1].Contains(new Rectangle((int)iState.mousePos.X, (int)iState.mousePos.Y, 1, 1)))
+                    else if (autoDashClickRects[1].Contains(new Rectangle((int)iState.mousePos.X, (int)iState.mousePos.Y, 1, 1)))
                     {
                         if (gameState.IsAutoDush)
                         {
@@ -363,12 +363,12 @@ namespace MayonakaMayoiga
                         }
                     }
                 }
-                List<Rectangle> _2ButtonClickRects_f = new List<Rectangle>();
-                _2ButtonClickRects_f.Add(new Rectangle((int)roundPos_f[0].X + roundTexture.Width - 40, (int)roundPos_f[0].Y, 80, roundTexture.Height));
-                _2ButtonClickRects_f.Add(new Rectangle((int)roundPos_f[1].X + roundTexture.Width - 40, (int)roundPos_f[1].Y, 100, roundTexture.Height));
+                List<Rectangle> fullScreenClickRects = new List<Rectangle>();
+                fullScreenClickRects.Add(new Rectangle((int)roundPos_f[0].X + roundTexture.Width - 40, (int)roundPos_f[0].Y, 80, roundTexture.Height));
+                fullScreenClickRects.Add(new Rectangle((int)roundPos_f[1].X + roundTexture.Width - 40, (int)roundPos_f[1].Y, 100, roundTexture.Height));
                 if (iState.doMouseL && canMouseL)
                 {
-                    if (_2ButtonClickRects_f[0].Contains(new Rectangle((int)iState.mousePos.X, (int)iState.mousePos.Y, 1, 1)))
+                    if (fullScreenClickRects[0].Contains(new Rectangle((int)iState.mousePos.X, (int)iState.mousePos.Y, 1, 1)))
                     {
                         if (!gameState.IsFullScreen)
                         {
@@ -379,7 +379,7 @@ namespace MayonakaMayoiga
                             graphicsDeviceManager.ToggleFullScreen();
                         }
                     }
-                    else if (_2ButtonClickRects_f[1].Contains(new Rectangle((int)iState.mousePos.X, (int)iState.mousePos.Y, 1, 1)))
+                    else if (fullScreenClickRects[1].Contains(new Rectangle((int)iState.mousePos.X, (int)iState.mousePos.Y, 1, 1)))
                     {
                         if (gameState.IsFullScreen)
                         {
@@ -389,7 +389,7 @@ namespace MayonakaMayoiga
                         }
                     }
                 }
-                List<Rectangle> _1barClickRects = new List<Rectangle>();
+                List<Rectangle> musicBarClickRects = new List<Rectangle>();
                 // Each bar is split into 21 hit boxes of 220/20 = 11 px; box i sets the count to
                 // i, so box 0 (x 352..362) means mute and box 20 starts at the bar's right end
                 // (572). Boxes are 10 px taller above and below the bar.
@@ -398,18 +398,18 @@ namespace MayonakaMayoiga
                 // the same width.
                 for (int i = 0; i < maxVolumeCount + 1; i++)
                 {
-                    Rectangle _1barClickRect = new Rectangle();
-                    _1barClickRect.X = (int)(musicBarRect.X + (barRectsIntervalX * i));
-                    _1barClickRect.Y = musicBarRect.Y - 10;
-                    _1barClickRect.Width = (int)barRectsIntervalX;
-                    _1barClickRect.Height = musicBarRect.Height + 20;
-                    _1barClickRects.Add(_1barClickRect);
+                    Rectangle musicBarClickRect = new Rectangle();
+                    musicBarClickRect.X = (int)(musicBarRect.X + (barRectsIntervalX * i));
+                    musicBarClickRect.Y = musicBarRect.Y - 10;
+                    musicBarClickRect.Width = (int)barRectsIntervalX;
+                    musicBarClickRect.Height = musicBarRect.Height + 20;
+                    musicBarClickRects.Add(musicBarClickRect);
                 }
                 if (iState.doMouseL && canMouseL)
                 {
                     for (int i = 0; i < maxVolumeCount + 1; i++)
                     {
-                        if (_1barClickRects[i].Contains(new Rectangle((int)iState.mousePos.X, (int)iState.mousePos.Y, 1, 1)))
+                        if (musicBarClickRects[i].Contains(new Rectangle((int)iState.mousePos.X, (int)iState.mousePos.Y, 1, 1)))
                         {
                             if (musicVolumeCount != i)
                             {
@@ -421,21 +421,21 @@ namespace MayonakaMayoiga
                         }
                     }
                 }
-                List<Rectangle> _1SEbarClickRects = new List<Rectangle>();
+                List<Rectangle> seBarClickRects = new List<Rectangle>();
                 for (int i = 0; i < maxVolumeCount + 1; i++)
                 {
-                    Rectangle _1SEbarClickRect = new Rectangle();
-                    _1SEbarClickRect.X = (int)(SEBarRect.X + (barRectsIntervalX * i));
-                    _1SEbarClickRect.Y = SEBarRect.Y - 10;
-                    _1SEbarClickRect.Width = (int)barRectsIntervalX;
-                    _1SEbarClickRect.Height = SEBarRect.Height + 20;
-                    _1SEbarClickRects.Add(_1SEbarClickRect);
+                    Rectangle seBarClickRect = new Rectangle();
+                    seBarClickRect.X = (int)(SEBarRect.X + (barRectsIntervalX * i));
+                    seBarClickRect.Y = SEBarRect.Y - 10;
+                    seBarClickRect.Width = (int)barRectsIntervalX;
+                    seBarClickRect.Height = SEBarRect.Height + 20;
+                    seBarClickRects.Add(seBarClickRect);
                 }
                 if (iState.doMouseL && canMouseL)
                 {
                     for (int i = 0; i < maxVolumeCount + 1; i++)
                     {
-                        if (_1SEbarClickRects[i].Contains(new Rectangle((int)iState.mousePos.X, (int)iState.mousePos.Y, 1, 1)))
+                        if (seBarClickRects[i].Contains(new Rectangle((int)iState.mousePos.X, (int)iState.mousePos.Y, 1, 1)))
                         {
                             if (seVolumeCount != i)
                             {

@@ -464,8 +464,6 @@ namespace MayonakaMayoiga
 		/// </summary>
 		public bool canMove(float directionX, float directionZ, bool isRun)
 		{
-
-            bool f = false;
 			double moveX = this.position3D.x + directionX * this.stepWidth;
 			double moveZ = this.position3D.z - directionZ * this.stepWidth;
 
@@ -622,16 +620,7 @@ namespace MayonakaMayoiga
 				isStop = false;
 				break;
 			}
-			if (isMovable && isStop)
-            {
-				f = true;
-			}
-			else
-            {
-                f = false;
-            }
-
-			return f;
+			return isMovable && isStop;
 		}
 
 		/// <summary>
@@ -950,8 +939,7 @@ namespace MayonakaMayoiga
 
 				game.GraphicsDevice.SetRenderTarget(null);
 
-				Texture2D tTexture = target;
-				spriteBatch.Draw(tTexture, posDiff, Color.White);
+				spriteBatch.Draw(target, posDiff, Color.White);
 			}
 		} //Draw
 

@@ -344,18 +344,18 @@ namespace MayonakaMayoiga
                                             else
                                             {
                                                 // 歩行阻害
-                                                bool bo = false;
+                                                bool isMovable = false;
                                                 if (!CurrentGameState.IsAutoDush)
-                                                    bo = currentFigure3D.canMove(iState.directionX, iState.directionY, iState.doA);
+                                                    isMovable = currentFigure3D.canMove(iState.directionX, iState.directionY, iState.doA);
                                                 else
-                                                    bo = currentFigure3D.canMove(iState.directionX, iState.directionY, !iState.doA);
+                                                    isMovable = currentFigure3D.canMove(iState.directionX, iState.directionY, !iState.doA);
 
                                                 // The step is blocked. findPos_keyboard looks up to
                                                 // 20 steps ahead in the same direction for a free
                                                 // spot; if one exists, the direction is latched so
                                                 // the figure keeps moving through the obstacle until
                                                 // it can stop.
-                                                if (!bo) 
+                                                if (!isMovable) 
                                                 {
                                                     if (findPos_keyboard())
                                                     {
@@ -427,13 +427,13 @@ namespace MayonakaMayoiga
                                                 if (currentFigure3D != null)
                                                 {
                                                     // 歩行阻害
-                                                    bool bo = false;
+                                                    bool isMovable = false;
                                                     if (!CurrentGameState.IsAutoDush)
-                                                        bo = currentFigure3D.canMove(diffV.X, -diffV.Z, iState.doA);
+                                                        isMovable = currentFigure3D.canMove(diffV.X, -diffV.Z, iState.doA);
                                                     else
-                                                        bo = currentFigure3D.canMove(diffV.X, -diffV.Z, !iState.doA);
+                                                        isMovable = currentFigure3D.canMove(diffV.X, -diffV.Z, !iState.doA);
 
-                                                    if (!bo)
+                                                    if (!isMovable)
                                                     {
                                                         if (findPos_mouse(diffV.X, -diffV.Z))
                                                         {
@@ -732,15 +732,15 @@ namespace MayonakaMayoiga
             }
             while (isBound_mouse)
             {
-                Vector3 f = (mouseL3DPos - currentFigure3D.Position3D.toVector3());
-                f.Y = 0;
-                f.Normalize();
-                f *= 1.0f;
+                Vector3 diffV = (mouseL3DPos - currentFigure3D.Position3D.toVector3());
+                diffV.Y = 0;
+                diffV.Normalize();
+                diffV *= 1.0f;
 
                 if (!CurrentGameState.IsAutoDush)
-                    currentFigure3D.move(f.X, -f.Z, iState.doA);
+                    currentFigure3D.move(diffV.X, -diffV.Z, iState.doA);
                 else
-                    currentFigure3D.move(f.X, -f.Z, !iState.doA);
+                    currentFigure3D.move(diffV.X, -diffV.Z, !iState.doA);
 
                 if (currentFigure3D.CanStop)
                     isBound_mouse = false;
@@ -755,15 +755,15 @@ namespace MayonakaMayoiga
         {
             for (int i = 1; i <= 20; ++i)
             {
-                int bo = 0;
+                int inter = 0;
                 float x = iState.directionX * i;
                 float y = iState.directionY * i;
                 if (!CurrentGameState.IsAutoDush)
-                    bo = currentFigure3D.countInter(x, y, iState.doA);
+                    inter = currentFigure3D.countInter(x, y, iState.doA);
                 else
-                    bo = currentFigure3D.countInter(x, y, !iState.doA);
-                if (bo > 20) return false;
-                if (bo == 0) return true;
+                    inter = currentFigure3D.countInter(x, y, !iState.doA);
+                if (inter > 20) return false;
+                if (inter == 0) return true;
             }
             return false;
         }
@@ -775,20 +775,17 @@ namespace MayonakaMayoiga
         /// </summary>
         protected bool findPos_mouse(float DX, float DY)
         {
-            Vector3 oldpos = new Vector3();
-            oldpos.X = currentFigure3D.Position3D.toVector3().X;
-            oldpos.Y = currentFigure3D.Position3D.toVector3().Y;
-            oldpos.Z = currentFigure3D.Position3D.toVector3().Z;
+            Vector3 oldpos = currentFigure3D.Position3D.toVector3();
             for (int i = 1; i <= 20; ++i)
             {
-                int bo = 0;
+                int inter = 0;
                 float x = DX * i;
                 float y = DY * i;
                 if (!CurrentGameState.IsAutoDush)
-                    bo = currentFigure3D.countInter(x, y, iState.doA);
+                    inter = currentFigure3D.countInter(x, y, iState.doA);
                 else
-                    bo = currentFigure3D.countInter(x, y, !iState.doA);
-                if (bo > 20) return false;
+                    inter = currentFigure3D.countInter(x, y, !iState.doA);
+                if (inter > 20) return false;
 
                 // 出る位置がMouseを超えるかどうか
                 Vector3 diffNextPos = new Vector3();
@@ -842,7 +839,7 @@ namespace MayonakaMayoiga
                     return false;
                 }
 
-                if (bo == 0) return true;
+                if (inter == 0) return true;
             }
             return false;
         }
@@ -1048,15 +1045,15 @@ namespace MayonakaMayoiga
             {
                 // フェードア中のとき
                 // 割合算出
-                double Ratio = (msecProgressTime - modeChangeFadeoutBeginTime.Value) / modeChangeFadeoutDur;
+                double ratio = (msecProgressTime - modeChangeFadeoutBeginTime.Value) / modeChangeFadeoutDur;
                 // フェードアウト中にまたこれが呼ばれないように1で止める
-                if (Ratio > 1)
+                if (ratio > 1)
                 {
-                    Ratio = 1;
+                    ratio = 1;
                 }
                 
                 // 割合からフェードアウトの透明度算出
-                Color fadeModeColor = new Color((byte)255, (byte)255, (byte)255, (byte)(255*Ratio));
+                Color fadeModeColor = new Color((byte)255, (byte)255, (byte)255, (byte)(255*ratio));
 
                 // 全体をフェードアウトする画像で埋める
                 spriteBatch.Draw(fadeTexture, new Vector2(0, 0), fadeModeColor);
@@ -1065,15 +1062,15 @@ namespace MayonakaMayoiga
             {
                 // フェードイン中のとき
                 // 割合算出
-                double Ratio = (msecProgressTime - modeChangeFadeinBeginTime.Value) / modeChangeFadeinDur;
+                double ratio = (msecProgressTime - modeChangeFadeinBeginTime.Value) / modeChangeFadeinDur;
                 // フェードイン中にまたこれが呼ばれないように1で止める
-                if (Ratio > 1)
+                if (ratio > 1)
                 {
-                    Ratio = 1;
+                    ratio = 1;
                 }
               
                 // 割合からフェードインの透明度算出
-                Color fadeModeColor = new Color((byte)255, (byte)255, (byte)255, (byte)(255 * (1 - Ratio)));
+                Color fadeModeColor = new Color((byte)255, (byte)255, (byte)255, (byte)(255 * (1 - ratio)));
 
                 // 全体をフェードインする画像で埋める
                 spriteBatch.Draw(fadeTexture, new Vector2(0, 0), fadeModeColor);
@@ -1353,27 +1350,16 @@ namespace MayonakaMayoiga
             // Skips the END marker. This assumes the START block was present; without it, the
             // first line of menu data is skipped instead.
             dataPoint++;
-            string[] subData1 = new string[stageData.Count() - dataPoint];
-            stageData.CopyTo(dataPoint, subData1, 0, stageData.Count() - dataPoint);
-            List<String> subData2 = new List<string>(subData1);
 
             // Menu
             // ロード先での読み込み位置を受け取る
-            dataPoint += currentMenu.load(subData2);
-
-            string[] subData3 = new string[stageData.Count() - dataPoint];
-            stageData.CopyTo(dataPoint, subData3, 0, stageData.Count() - dataPoint);
-            List<String> subData4 = new List<string>(subData3);
+            dataPoint += currentMenu.load(stageData.GetRange(dataPoint, stageData.Count() - dataPoint));
 
             // Figure3D
             // ロード先での読み込み位置を受け取る
-            dataPoint += currentFigure3D.load(subData4);
+            dataPoint += currentFigure3D.load(stageData.GetRange(dataPoint, stageData.Count() - dataPoint));
 
-            string[] subData5 = new string[stageData.Count() - dataPoint];
-            stageData.CopyTo(dataPoint, subData5, 0, stageData.Count() - dataPoint);
-            List<String> subData6 = new List<string>(subData5);
-
-            _load(subData6);
+            _load(stageData.GetRange(dataPoint, stageData.Count() - dataPoint));
         }
 
         protected abstract void _save(List<string> stageData);

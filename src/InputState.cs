@@ -137,9 +137,7 @@ namespace MayonakaMayoiga
             }
             // mousePos is still (0,0) at this point, so the first snapshot reports isMouseOn
             // unless the cursor is at the origin.
-            Vector2 mousePosOld = new Vector2();
-            mousePosOld.X = this.mousePos.X;
-            mousePosOld.Y = this.mousePos.Y;
+            Vector2 mousePosOld = this.mousePos;
 
             this.mousePos.X = ms.X;
             this.mousePos.Y = ms.Y;
@@ -293,9 +291,7 @@ namespace MayonakaMayoiga
             {
                 directionY = gps.ThumbSticks.Left.Y;
             }
-            Vector2 mousePosOld = new Vector2();
-            mousePosOld.X = this.mousePos.X;
-            mousePosOld.Y = this.mousePos.Y;
+            Vector2 mousePosOld = this.mousePos;
 
             this.mousePos.X = ms.X;
             this.mousePos.Y = ms.Y;

@@ -98,8 +98,7 @@ namespace MayonakaMayoiga
             //1/10の確率で笑い声を鳴らす
             Random rnd = new Random();
             // Next(10) gives 0 to 9, so the laugh plays on 1 pick in 10.
-            int num = rnd.Next(10);
-            if (num == 0)
+            if (rnd.Next(10) == 0)
             {
                 laughCue.Play();
             }

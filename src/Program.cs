@@ -5,8 +5,8 @@ namespace MayonakaMayoiga
         static void Main(string[] args)
         {
             // Run blocks until the game exits; using then frees its resources.
-            using (var mmm = new Game1())
-                mmm.Run();
+            using (var game = new Game1())
+                game.Run();
         }
     }
 }

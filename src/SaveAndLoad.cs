@@ -208,13 +208,13 @@ namespace MayonakaMayoiga
                     // Set only by the Up and Down keys. When true the menu wait restarts, so keys
                     // are ignored for msecMenuWeightDur (200 ms) after each step. Mouse hover is
                     // not held back by this wait.
-                    bool mouseHovered = false;
+                    bool isKeyPressed = false;
 
                     // If Down and Up both arrive in one frame, the two steps cancel out.
                     if (iState.doDown)
                     {
                         soundSE.PlayCue("move");
-                        mouseHovered = true;
+                        isKeyPressed = true;
                         //保存枠選択を下降
                         selectedFileNumber++;
                         // Wraps past the last slot: with three slots, 2 steps to 0.
@@ -226,7 +226,7 @@ namespace MayonakaMayoiga
                     if (iState.doUp)
                     {
                         soundSE.PlayCue("move");
-                        mouseHovered = true;
+                        isKeyPressed = true;
                         //保存枠選択を上昇
                         selectedFileNumber--;
                         if (selectedFileNumber < 0)
@@ -236,25 +236,25 @@ namespace MayonakaMayoiga
                         }
                     }
                     //ウエイト今回リセット
-                    if (mouseHovered)
+                    if (isKeyPressed)
                     {
                         msecMenuWeightBegin = msecProgressTime;
                     }
                 }
                 //ファイルの矩形を確保
-                List<Rectangle> FileRect = new List<Rectangle>();
+                List<Rectangle> fileRects = new List<Rectangle>();
                 // Hit areas are 625 x 158 from each slot position. The slots start 170 and 171 px
                 // apart, so the areas never overlap and at most one matches the mouse.
-                FileRect.Add(new Rectangle((int)slotPos[0].X, (int)slotPos[0].Y, 625, 158));
-                FileRect.Add(new Rectangle((int)slotPos[1].X, (int)slotPos[1].Y, 625, 158));
-                FileRect.Add(new Rectangle((int)slotPos[2].X, (int)slotPos[2].Y, 625, 158));
+                fileRects.Add(new Rectangle((int)slotPos[0].X, (int)slotPos[0].Y, 625, 158));
+                fileRects.Add(new Rectangle((int)slotPos[1].X, (int)slotPos[1].Y, 625, 158));
+                fileRects.Add(new Rectangle((int)slotPos[2].X, (int)slotPos[2].Y, 625, 158));
 
                 //マウス操作を聞く
                 if (iState.isMouseOn)
                 {
                     // Contains with a 1 x 1 rectangle tests the mouse point. Hovering selects a
                     // slot, and the sound plays only when the selection changes.
-                    if (FileRect[0].Contains(new Rectangle((int)iState.mousePos.X, (int)iState.mousePos.Y, 1, 1)))
+                    if (fileRects[0].Contains(new Rectangle((int)iState.mousePos.X, (int)iState.mousePos.Y, 1, 1)))
                     {
                         if (selectedFileNumber != 0)
                         {
@@ -262,7 +262,7 @@ namespace MayonakaMayoiga
                             selectedFileNumber = 0;
                         }
                     }
-                    else if (FileRect[1].Contains(new Rectangle((int)iState.mousePos.X, (int)iState.mousePos.Y, 1, 1)))
+                    else if (fileRects[1].Contains(new Rectangle((int)iState.mousePos.X, (int)iState.mousePos.Y, 1, 1)))
                     {
                         if (selectedFileNumber != 1)
                         {
@@ -270,7 +270,7 @@ namespace MayonakaMayoiga
                             selectedFileNumber = 1;
                         }
                     }
-                    else if (FileRect[2].Contains(new Rectangle((int)iState.mousePos.X, (int)iState.mousePos.Y, 1, 1)))
+                    else if (fileRects[2].Contains(new Rectangle((int)iState.mousePos.X, (int)iState.mousePos.Y, 1, 1)))
                     {
                         if (selectedFileNumber != 2)
                         {
@@ -281,7 +281,7 @@ namespace MayonakaMayoiga
                 }
 
                 //決定キー操作を聞く
-                if (iState.doEnter && canEnter || iState.doMouseL && canMouseL && (FileRect[0].Contains(new Rectangle((int)iState.mousePos.X, (int)iState.mousePos.Y, 1, 1)) || FileRect[1].Contains(new Rectangle((int)iState.mousePos.X, (int)iState.mousePos.Y, 1, 1)) || FileRect[2].Contains(new Rectangle((int)iState.mousePos.X, (int)iState.mousePos.Y, 1, 1))))
+                if (iState.doEnter && canEnter || iState.doMouseL && canMouseL && (fileRects[0].Contains(new Rectangle((int)iState.mousePos.X, (int)iState.mousePos.Y, 1, 1)) || fileRects[1].Contains(new Rectangle((int)iState.mousePos.X, (int)iState.mousePos.Y, 1, 1)) || fileRects[2].Contains(new Rectangle((int)iState.mousePos.X, (int)iState.mousePos.Y, 1, 1))))
                 {
                     // Enter works anywhere, but a left click only inside a slot. A cancel in the
                     // same frame is checked afterwards and overrides the selection. If

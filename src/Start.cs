@@ -157,7 +157,7 @@ namespace MayonakaMayoiga
                 {
                     // Set only by a key move, so the input delay restarts after up or down but not
                     // after a mouse hover.
-                    bool doDecideBegin = false;
+                    bool isKeyPressed = false;
 
                     // 変異前の硬直が解除されていたら
                     // メニュー上下移動
@@ -170,13 +170,13 @@ namespace MayonakaMayoiga
                         {
                             soundSE.PlayCue("move");
                             menuCursorPos = menuID.STMENU_CONTINUE;
-                            doDecideBegin = true;
+                            isKeyPressed = true;
                         }
                         if (iState.doUp)
                         {
                             soundSE.PlayCue("move");
                             menuCursorPos = menuID.STMENU_CONFIG;
-                            doDecideBegin = true;
+                            isKeyPressed = true;
                         }
                         break;
                     case menuID.STMENU_CONTINUE:
@@ -184,13 +184,13 @@ namespace MayonakaMayoiga
                         {
                             soundSE.PlayCue("move");
                             menuCursorPos = menuID.STMENU_CONFIG;
-                            doDecideBegin = true;
+                            isKeyPressed = true;
                         }
                         if (iState.doUp)
                         {
                             soundSE.PlayCue("move");
                             menuCursorPos = menuID.STMENU_NEWGAME;
-                            doDecideBegin = true;
+                            isKeyPressed = true;
                         }
                         break;
                     case menuID.STMENU_CONFIG:
@@ -198,13 +198,13 @@ namespace MayonakaMayoiga
                         {
                             soundSE.PlayCue("move");
                             menuCursorPos = menuID.STMENU_NEWGAME;
-                            doDecideBegin = true;
+                            isKeyPressed = true;
                         }
                         if (iState.doUp)
                         {
                             soundSE.PlayCue("move");
                             menuCursorPos = menuID.STMENU_CONTINUE;
-                            doDecideBegin = true;
+                            isKeyPressed = true;
                         }
                         break;
                     default:
@@ -220,7 +220,7 @@ namespace MayonakaMayoiga
                         break;
                     }
 
-                    if (doDecideBegin)
+                    if (isKeyPressed)
                     {
                         // 選択開始
                         msecMenuWeightBegin = msecProgressTime;
