@@ -159,9 +159,8 @@ namespace MayonakaMayoiga
                     {
                         soundSE.PlayCue("move");
                         isKeyPressed = true;
-                        // The cursor wraps from CURSOR_RETURN (5) to CURSOR_AUTODUSH; the literal
-                        // 5 must track the last enum member if items are added.
-                        if ((int)cursorPos < 5)
+                        // The cursor wraps from CURSOR_RETURN, the last item, to CURSOR_AUTODUSH.
+                        if (cursorPos < cursor.CURSOR_RETURN)
                         {
                             cursorPos++;
                         }

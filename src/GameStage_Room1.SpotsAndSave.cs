@@ -455,82 +455,82 @@ namespace MayonakaMayoiga
             // "" + bool writes "True" or "False", which bool.Parse reads back. The phase and the
             // two counters go out as plain integers.
             stageData.Add("" + (Int32)currentPhase);
-            stageData.Add("" + (bool)haveSakura);
-            stageData.Add("" + (bool)haveHimawari);
-            stageData.Add("" + (bool)haveMomiji);
-            stageData.Add("" + (bool)haveMatsu);
-            stageData.Add("" + (bool)haveStick);
-            stageData.Add("" + (bool)haveKey);
-            stageData.Add("" + (bool)haveMizusashi);
-            stageData.Add("" + (bool)haveWater);
+            stageData.Add("" + haveSakura);
+            stageData.Add("" + haveHimawari);
+            stageData.Add("" + haveMomiji);
+            stageData.Add("" + haveMatsu);
+            stageData.Add("" + haveStick);
+            stageData.Add("" + haveKey);
+            stageData.Add("" + haveMizusashi);
+            stageData.Add("" + haveWater);
 
-            stageData.Add("" + (bool)eventP1_husumaCheck);
-            stageData.Add("" + (bool)eventP1_sakuraWallCheck);
-            stageData.Add("" + (bool)eventP1_himawariWallCheck);
-            stageData.Add("" + (bool)eventP1_momijiWallCheck);
-            stageData.Add("" + (bool)eventP1_matsuWallCheck);
-            stageData.Add("" + (bool)eventP1_mizusashiCheck);
-            stageData.Add("" + (bool)eventP1_foodCheck);
-            stageData.Add("" + (bool)eventP1_teaCheck);
-            stageData.Add("" + (bool)eventP1_tsuboCheck);
-            stageData.Add("" + (bool)eventP1_tokonomaHutaCheck);
-            stageData.Add("" + (bool)eventP1_outsideCheck);
+            stageData.Add("" + eventP1_husumaCheck);
+            stageData.Add("" + eventP1_sakuraWallCheck);
+            stageData.Add("" + eventP1_himawariWallCheck);
+            stageData.Add("" + eventP1_momijiWallCheck);
+            stageData.Add("" + eventP1_matsuWallCheck);
+            stageData.Add("" + eventP1_mizusashiCheck);
+            stageData.Add("" + eventP1_foodCheck);
+            stageData.Add("" + eventP1_teaCheck);
+            stageData.Add("" + eventP1_tsuboCheck);
+            stageData.Add("" + eventP1_tokonomaHutaCheck);
+            stageData.Add("" + eventP1_outsideCheck);
 
-            stageData.Add("" + (bool)eventP2_husumaCheck);
-            stageData.Add("" + (bool)eventP2_husumaOpen);
-            stageData.Add("" + (bool)eventP2_stickCheck_preGet);
-            stageData.Add("" + (bool)eventP2_stickGet);
-            stageData.Add("" + (bool)eventP2_stickCheck_postGet);
+            stageData.Add("" + eventP2_husumaCheck);
+            stageData.Add("" + eventP2_husumaOpen);
+            stageData.Add("" + eventP2_stickCheck_preGet);
+            stageData.Add("" + eventP2_stickGet);
+            stageData.Add("" + eventP2_stickCheck_postGet);
 
-            stageData.Add("" + (bool)eventP2_wallCheck);
-            stageData.Add("" + (bool)eventP2_sakuraWallCheck_preUse);
-            stageData.Add("" + (bool)eventP2_sakuraWallUse);
-            stageData.Add("" + (bool)eventP2_sakuraWallCheck_postUse);
-            stageData.Add("" + (bool)eventP2_himawariWallCheck_preUse);
-            stageData.Add("" + (bool)eventP2_himawariWallUse);
-            stageData.Add("" + (bool)eventP2_himawariWallCheck_postUse);
-            stageData.Add("" + (bool)eventP2_momiziWallCheck_preUse);
-            stageData.Add("" + (bool)eventP2_momiziWallUse);
-            stageData.Add("" + (bool)eventP2_momiziWallCheck_postUse);
-            stageData.Add("" + (bool)eventP2_matsuWallCheck_preUse);
-            stageData.Add("" + (bool)eventP2_matsuWallUse);
-            stageData.Add("" + (bool)eventP2_matsuWallCheck_postUse);
+            stageData.Add("" + eventP2_wallCheck);
+            stageData.Add("" + eventP2_sakuraWallCheck_preUse);
+            stageData.Add("" + eventP2_sakuraWallUse);
+            stageData.Add("" + eventP2_sakuraWallCheck_postUse);
+            stageData.Add("" + eventP2_himawariWallCheck_preUse);
+            stageData.Add("" + eventP2_himawariWallUse);
+            stageData.Add("" + eventP2_himawariWallCheck_postUse);
+            stageData.Add("" + eventP2_momiziWallCheck_preUse);
+            stageData.Add("" + eventP2_momiziWallUse);
+            stageData.Add("" + eventP2_momiziWallCheck_postUse);
+            stageData.Add("" + eventP2_matsuWallCheck_preUse);
+            stageData.Add("" + eventP2_matsuWallUse);
+            stageData.Add("" + eventP2_matsuWallCheck_postUse);
 
             // A counter, not a flag; it must stay in this slot to match the Int32.Parse in _load.
-            stageData.Add("" + (Int32)eventP2_stickNum);
+            stageData.Add("" + eventP2_stickNum);
 
-            stageData.Add("" + (bool)eventP2_mizusashiGet);
+            stageData.Add("" + eventP2_mizusashiGet);
 
-            stageData.Add("" + (bool)eventP2_foodEat);
-            stageData.Add("" + (bool)eventP2_foodCheck);
+            stageData.Add("" + eventP2_foodEat);
+            stageData.Add("" + eventP2_foodCheck);
 
-            stageData.Add("" + (bool)eventP2_switchPush);
+            stageData.Add("" + eventP2_switchPush);
 
-            stageData.Add("" + (Int32)eventP2_teaCheckNum);
-            stageData.Add("" + (bool)eventP2_getKey);
+            stageData.Add("" + eventP2_teaCheckNum);
+            stageData.Add("" + eventP2_getKey);
 
-            stageData.Add("" + (bool)eventP2_tsuboCheck_preUse);
-            stageData.Add("" + (bool)eventP2_tsuboUseMizusashi);
-            stageData.Add("" + (bool)eventP2_tsuboMove);
-            stageData.Add("" + (bool)eventP2_tsuboCheck_postMove);
+            stageData.Add("" + eventP2_tsuboCheck_preUse);
+            stageData.Add("" + eventP2_tsuboUseMizusashi);
+            stageData.Add("" + eventP2_tsuboMove);
+            stageData.Add("" + eventP2_tsuboCheck_postMove);
 
-            stageData.Add("" + (bool)eventP2_hakoCheck_preUse);
-            stageData.Add("" + (bool)eventP2_hakoUseKey);
-            stageData.Add("" + (bool)eventP2_hakoGetHimawari);
-            stageData.Add("" + (bool)eventP2_hakoCheck_postGet);
+            stageData.Add("" + eventP2_hakoCheck_preUse);
+            stageData.Add("" + eventP2_hakoUseKey);
+            stageData.Add("" + eventP2_hakoGetHimawari);
+            stageData.Add("" + eventP2_hakoCheck_postGet);
 
-            stageData.Add("" + (bool)eventP2_rightWallCheck);
+            stageData.Add("" + eventP2_rightWallCheck);
 
-            stageData.Add("" + (bool)eventP2_outsideCheck_preGet);
-            stageData.Add("" + (bool)eventP2_outsideGet);
-            stageData.Add("" + (bool)eventP2_outsideCheck_postGet);
+            stageData.Add("" + eventP2_outsideCheck_preGet);
+            stageData.Add("" + eventP2_outsideGet);
+            stageData.Add("" + eventP2_outsideCheck_postGet);
 
-            stageData.Add("" + (bool)eventP2_tokonomaHutaOpen);
-            stageData.Add("" + (bool)eventP2_tokonomaHuta_useMizusashi1);
-            stageData.Add("" + (bool)eventP2_tokonomaHuta_useMizusashi2);
-            stageData.Add("" + (bool)eventP2_tokonomaHutaCheck_preGet);
-            stageData.Add("" + (bool)eventP2_tokonomaHutaGetMomizi);
-            stageData.Add("" + (bool)eventP2_tokonomaHutaCheck_postGet);
+            stageData.Add("" + eventP2_tokonomaHutaOpen);
+            stageData.Add("" + eventP2_tokonomaHuta_useMizusashi1);
+            stageData.Add("" + eventP2_tokonomaHuta_useMizusashi2);
+            stageData.Add("" + eventP2_tokonomaHutaCheck_preGet);
+            stageData.Add("" + eventP2_tokonomaHutaGetMomizi);
+            stageData.Add("" + eventP2_tokonomaHutaCheck_postGet);
 
             // Written but never checked by _load.
             stageData.Add("Room1 END ----------");

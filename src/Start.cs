@@ -14,11 +14,11 @@ namespace MayonakaMayoiga
     public class Start : GameProgress
     {
         // メニューアイテムと場所
-        static protected string[] menuItems = { "NotSelected", "NewGame", "Continue", "Config" };
         /// <summary>
         /// menuItems is indexed by (int)menuID, so its order must match the enum, with index 0 as
         /// the placeholder for STMENU_NOTSELECTED.
         /// </summary>
+        static protected string[] menuItems = { "NotSelected", "NewGame", "Continue", "Config" };
         static protected Vector2 menuAreaPos = new Vector2(560, 425);
         static protected int menuBlankHeight = 55;
 
@@ -298,8 +298,7 @@ namespace MayonakaMayoiga
                     else {
                         // 決定音
                         soundSE.PlayCue("sel");
-                    }              
-                    ;
+                    }
 
                     // The entry name is stored before the fade starts, because End uses
                     // selectedMenu.

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 
 using DebugSample;
-using MayonakaMayoiga;
 namespace MayonakaMayoiga
 {
     /// <summary>
