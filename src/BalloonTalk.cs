@@ -52,7 +52,7 @@ namespace MayonakaMayoiga
             // While no disappear start time is set, the balloon stays fully opaque.
             if (msecDisAppbeginTime == null)
             {
-                a = (byte)255;
+                a = 255;
             }
             else if ((msecProgressTime - msecDisAppbeginTime) < msecBalloonDisAppDur)
             {

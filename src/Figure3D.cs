@@ -422,12 +422,7 @@ namespace MayonakaMayoiga
             }
 
             // An empty myRects means every footprint box was covered by some walk rectangle.
-            bool isStop = true;
-			for (int i = 0; i < myRects.Count(); i++)
-			{
-				isStop = false;
-				break;
-			}
+            bool isStop = myRects.Count() == 0;
 			// The step counts as standing only if the whole circle lies on walk rectangles and at
 			// least one of them is within climb range; anything else leaves canStop false.
 			if (isMovable && isStop) {
@@ -614,12 +609,7 @@ namespace MayonakaMayoiga
                 collideY = moveY;
             }
 
-            bool isStop = true;
-			for (int i = 0; i < myRects.Count(); i++)
-			{
-				isStop = false;
-				break;
-			}
+            bool isStop = myRects.Count() == 0;
 			return isMovable && isStop;
 		}
 

@@ -42,8 +42,8 @@ namespace MayonakaMayoiga
             else if (msecProgressTime - msecBeginTime >= 0)
             {
                 double dt = msecProgressTime - msecBeginTime;
-                double downWeight = (dt % msecDownDur) / (double)msecDownDur;
-                double rotWeight = (dt % msecRotDur) / (double)msecRotDur;
+                double downWeight = (dt % msecDownDur) / msecDownDur;
+                double rotWeight = (dt % msecRotDur) / msecRotDur;
 
                 // Y runs linearly from -2h to 600 + h over one fall, where h is the texture
                 // height, so the petal enters and leaves fully out of view (600 is the screen
